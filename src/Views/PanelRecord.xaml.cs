@@ -7,6 +7,7 @@ using TorviTroCommon.Common.Utils;
 using System.Windows;
 using System.Windows.Controls;
 using TorviTro.Language.Extension;
+using HandyControl.Data;
 
 namespace TorviTro.Scan.Views
 {
@@ -36,6 +37,11 @@ namespace TorviTro.Scan.Views
         private void OnUpdateRecordEvent(int currentPage)
         {
             _vm.PageUpdated(currentPage);
+        }
+
+        private void Pagination_OnPageUpdated(object sender, FunctionEventArgs<int> e)
+        {
+            _vm.PageUpdatedCmd.Execute(e);
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using HandyControl.Controls;
 using HandyControl.Data;
-using Prism.Ioc;
 
 namespace TorviTro.Scan.Views
 {

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using TorviTro.Scan.Common.Config;
-using TorviTro.Scan.Common.Config.ServicesTool;
+using static TorviTro.Scan.Common.Config.ServicesTool;
 using TorviTroCommon.Common.Common;
 using ThreadPool = System.Threading.ThreadPool;
 

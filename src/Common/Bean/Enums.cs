@@ -73,4 +73,18 @@ namespace TorviTro.Scan.Common.Bean
         Hk=1,
     }
 
+    /// <summary>
+    /// 设备状态枚举
+    /// </summary>
+    public enum DeviceStatusEnum
+    {
+        [Description("断开")]
+        DisConnect = -1,
+        [Description("无效")]
+        Invalid = 0,
+        [Description("等待")]
+        Waiting = 1,
+        [Description("扫描中")]
+        Scanning = 2,
+    }
 }

@@ -6,7 +6,7 @@ using System.Windows.Media;
 
 namespace TorviTro.Scan.Common.Utils
 {
-    class StrUtil
+    static class StrUtil
     {
         /// <summary>
         /// 替换单个字符串
@@ -91,7 +91,7 @@ namespace TorviTro.Scan.Common.Utils
         /// </summary>
         /// <param name="colorString"></param>
         /// <returns></returns>
-        public static Brush GetBrushFromColor(string colorString)
+        public static Brush GetBrushFromColor(this string colorString)
         {
             try
             {
@@ -111,7 +111,7 @@ namespace TorviTro.Scan.Common.Utils
         /// <param name="strValue"></param>
         /// <param name="defaultValue"></param>
         /// <returns></returns>
-        public static double ConvertToDouble(string strValue, double defaultValue)
+        public static double ConvertToDouble(string strValue, double defaultValue = 0)
         {
             try
             {

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using LogisticsBaseCSharp;
+using LogisticsAPIStruct = LogisticsBaseCSharp.LogisticsAPIStruct;
 using TorviTroCommon.Common;
 using TorviTroCommon.Common.Log;
 

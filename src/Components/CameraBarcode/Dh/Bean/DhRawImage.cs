@@ -113,6 +113,23 @@ namespace TorviTro.Scan.Components.CameraBarcode.Dh.Bean
             // Resources are already released, so the finalizer need not run again.
             GC.SuppressFinalize(this);
         }
+        /// <summary>
+        /// Frees the pinned buffer of an image made from a byte array; a second call does nothing.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (_isDisposed)
+            {
+                return;
+            }
+
+            if (_gcHandle.IsAllocated)
+            {
+                _gcHandle.Free();
+            }
+
+            _isDisposed = true;
+        }
         #endregion
 
         public static readonly DhRawImage EmptyImage = new DhRawImage(0, 0, 0, 0, System.IntPtr.Zero, 0);
