@@ -175,7 +175,7 @@ namespace TorviTro.Scan.Views
                 BtnBarcodeCloseCamera.IsEnabled = flag;
                 BtnBarcodeRestartCamera.IsEnabled = flag;
                 BtnBarcodeScan.IsEnabled = flag;
-                BtnBarcodeSetting.IsEnabled = false;
+                BtnBarcodeSetting.IsEnabled = flag;
             });
         }
     }

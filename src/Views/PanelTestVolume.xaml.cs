@@ -180,7 +180,7 @@ namespace TorviTro.Scan.Views
                 BtnVolumeCloseCamera.IsEnabled = flag;
                 BtnVolumeRestartCamera.IsEnabled = flag;
                 BtnVolumeScan.IsEnabled = flag;
-                BtnVolumeSetting.IsEnabled = false;
+                BtnVolumeSetting.IsEnabled = flag;
             }, false);
         }
     }

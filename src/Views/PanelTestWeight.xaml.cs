@@ -142,7 +142,7 @@ namespace TorviTro.Scan.Views
                 BtnWeightCloseScale.IsEnabled = flag;
                 BtnWeightRestartScale.IsEnabled = flag;
                 BtnWeightScan.IsEnabled = flag;
-                BtnWeightSetting.IsEnabled = false;
+                BtnWeightSetting.IsEnabled = flag;
             }, false);
         }
     }

@@ -20,12 +20,8 @@ namespace TorviTro.Scan.Common.Bean
         {
             get
             {
-                string temp = Percent.ToString(CultureInfo.CurrentCulture);
-                // Keeps the first two characters, e.g. 45.678 shows as "45%".
-                if (temp.Length >= 2)
-                    return temp.Substring(0, 2) + "%";
-                else
-                    return temp + "%";
+                // The whole-number percent, e.g. 45.678 shows as "45%" and 100 as "100%".
+                return ((int)Percent).ToString(CultureInfo.CurrentCulture) + "%";
             }
         }
 

@@ -443,9 +443,8 @@ namespace TorviTro.Scan.Service.Common
                     }
                 }
 
-                // Limits are checked against the dimensions already on the packet, not the new
-                // volumeInfo sizes; only the volume comes from this reading.
-                var volumeLimit = CheckVolumeOrSizeLimits(Convert.ToDouble(info.Length), Convert.ToDouble(info.Width), Convert.ToDouble(info.Height), volume);
+                // Limits are checked against this reading's sizes and volume.
+                var volumeLimit = CheckVolumeOrSizeLimits(Convert.ToDouble(volumeInfo.Length), Convert.ToDouble(volumeInfo.Width), Convert.ToDouble(volumeInfo.Height), volume);
                 if (volumeLimit != 0)
                 {
                     times++;

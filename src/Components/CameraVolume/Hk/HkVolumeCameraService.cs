@@ -559,14 +559,12 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
 
             // 设置矫正参数
             var value1 = (int[])paramList.Calibration.Value;
-            // The cast runs before SetParam checks Enable. A Value that is not an int[] throws
-            // here even when the parameter is disabled, and that exception escapes SetParams.
+            // The cast runs before SetParam checks Enable; UpdateValue keeps the Value an int[].
             SetParam(paramList.Calibration, () => { Calibration(value1[0], value1[1], value1[2], value1[3]); });
 
             // 设置工作区域矫正参数
             var value2 = (int[])paramList.CalibrationWorkingArea.Value;
-            // Same as the calibration entry above: the cast happens before the Enable check, so it
-            // is not protected by SetParam's catch.
+            // Same as the calibration entry above: the cast happens before the Enable check.
             SetParam(paramList.CalibrationWorkingArea, () => { CalibrationWorkingArea(value2[0], value2[1], value2[2], value2[3]); });
 
             // 实时刷新矫正参数
@@ -618,7 +616,7 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
             SetParam(paramList.EnableRemoveCorner, () => { SetEnableRemoveCorner((int)paramList.EnableRemoveCorner.Value); });
 
             // 去角系数
-            SetParam(paramList.RemoveCornerRatio, () => { SetRemoveCornerRatio((int)paramList.RemoveCornerRatio.Value); });
+            SetParam(paramList.RemoveCornerRatio, () => { SetRemoveCornerRatio((float)paramList.RemoveCornerRatio.Value); });
 
             // 显示识别区域开关
             SetParam(paramList.EnableDrawArea, () => { SetEnableDrawAera((int)paramList.EnableDrawArea.Value); });
@@ -630,10 +628,10 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
             SetParam(paramList.LineWidth, () => { SetLineWidth((int)paramList.LineWidth.Value); });
 
             // 设置最小包裹大小系数
-            SetParam(paramList.MinPackageRatio, () => { SetMinPackageRatio((int)paramList.MinPackageRatio.Value); });
+            SetParam(paramList.MinPackageRatio, () => { SetMinPackageRatio((float)paramList.MinPackageRatio.Value); });
 
             // 设置大包裹系数
-            SetParam(paramList.BigPackageRatio, () => { SetBigPackageRatio((int)paramList.BigPackageRatio.Value); });
+            SetParam(paramList.BigPackageRatio, () => { SetBigPackageRatio((float)paramList.BigPackageRatio.Value); });
 
             // 设置最小轮廓面积
             SetParam(paramList.MinArea, () => { SetMinArea((int)paramList.MinArea.Value); });

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 
 namespace TorviTro.Scan.Components.CameraVolume.Hk.Bean {
   /// <summary>
@@ -19,7 +21,11 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk.Bean {
           var field = (HkVolumeCameraParam) fieldInfo.GetValue(this);
           if (field != null && field.Name.Equals(name)) {
             field.Enable = true;
-            field.Value = value;
+            // Values from the stored JSON arrive as long, double or JArray, so each is stored as
+            // the type of the parameter's default, which SetParams casts to.
+            field.Value = field.Value == null || value == null ? value
+              : field.Value is int[] ? JToken.FromObject(value).ToObject<int[]>()
+              : Convert.ChangeType(value, field.Value.GetType(), CultureInfo.InvariantCulture);
             // The field is readonly and holds a reference, so the object was already changed in
             // place; this write only puts the same reference back.
             fieldInfo.SetValue(this, field);
