@@ -122,11 +122,14 @@ namespace LogisticsBaseCSharp
     {
         public static LogisticsWrapper Instance { get; } = new LogisticsWrapper();
 
+        // No camera is attached, so nothing raises these.
+#pragma warning disable CS0067
         public event EventHandler<LogisticsCodeEventArgs> CodeHandle;
         public event EventHandler<CameraStatusArgs> CameraDisconnectEventHandler;
         public event EventHandler<AllCameraCodeInfoArgs> AllCameraCodeInfoEventHandler;
         public event EventHandler<IpcCombineInfoArgs> IpcCombineInfoEventHandler;
         public event EventHandler<RealImageArgs> RealImageEventHandler;
+#pragma warning restore CS0067
 
         /// <summary>
         /// 0 when the configuration file is there, else -1.
