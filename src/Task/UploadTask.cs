@@ -85,8 +85,8 @@ namespace TorviTro.Scan.Task
         }
 
         /// <summary>
-        /// Groups files by the remote path built from the rule so each folder gets one batch; only
-        /// files the upload service reports as sent are deleted.
+        /// Groups files by the remote path built from the rule so each folder gets one batch; the
+        /// upload service returns the files that failed, and only the rest are deleted.
         /// </summary>
         private void UploadFiles(List<FileInfo> files)
         {
@@ -107,10 +107,10 @@ namespace TorviTro.Scan.Task
                         path = StrUtil.Replace(path, "cHH", file.CreationTime.Hour.ToString("D2"));
                         
                         // 从文件名中尝试找一个有规律的日期时间
-                        var (barcode, uuid) = StrUtil.SplitBarcode(file.Name); // 解析文件名
+                        var (uuid, barcode) = StrUtil.SplitBarcode(file.Name); // 解析文件名
                         // "i" tokens use a date found in the barcode part of the name, falling
-                        // back to creation time; when no barcode parses, they stay unreplaced in
-                        // the path.
+                        // back to creation time; a name with no barcode part leaves them unreplaced
+                        // in the path.
                         if (!string.IsNullOrEmpty(barcode))
                         {
                             var date = StrUtil.FoundDateTime(barcode, file.CreationTime); // 替换年月日时
@@ -129,10 +129,10 @@ namespace TorviTro.Scan.Task
                 List<string> filePaths = group.Select(f => f.FullName).ToList();
                 CommonLogger.LogDebug("Upload", $"准备批量上传到：{path}, 文件数: {filePaths.Count}");
                 
-                var uploadedSuccessFiles = ServicesTool.UploadService.Upload(filePaths, path);
-                if (uploadedSuccessFiles != null && uploadedSuccessFiles.Count > 0)
+                var failedFiles = ServicesTool.UploadService.Upload(filePaths, path);
+                if (failedFiles != null)
                 {
-                    foreach (var uploadedSuccessFile in uploadedSuccessFiles)
+                    foreach (var uploadedSuccessFile in filePaths.Except(failedFiles))
                     { 
                         try
                         {

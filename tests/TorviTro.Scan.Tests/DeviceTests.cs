@@ -100,6 +100,8 @@ namespace TorviTro.Scan.Tests
                 }
             }) { IsBackground = true };
             sending.Start();
+            // A scale silent for 5 s counts as disconnected until its frames arrive again.
+            Thread.Sleep(500);
 
             Assert.Equal((0, true), ReadWeight(out var steady));
             Assert.Equal("0001.234", steady.Weight);
@@ -121,7 +123,7 @@ namespace TorviTro.Scan.Tests
         }
 
         [Fact]
-        public void PicturesAreUploadedByThePathRuleAndLargeOnesDropped()
+        public void PicturesGoToTheirDayFolderStayWhenRefusedAndLargeOnesDropped()
         {
             var port = Station.FreePort();
             var root = Directory.CreateDirectory(Path.Combine(_dir, "ftp")).FullName;
@@ -139,21 +141,28 @@ namespace TorviTro.Scan.Tests
             });
             var pictures = Directory.CreateDirectory(Path.Combine(_dir, "pic")).FullName;
             ScanConfigParam.LocalPicDir = pictures + "/";
-            ScanConfigParam.Ftp = new FtpInfo { FtpHost = "127.0.0.1", FtpPort = port, FtpUser = "station", FtpPwd = "secret", PicBasePath = "Pic/{plat}/{cyyyy}" };
+            ScanConfigParam.Ftp = new FtpInfo { FtpHost = "127.0.0.1", FtpPort = port, FtpUser = "station", FtpPwd = "wrong", PicBasePath = "Pic/{plat}/{cyyyy}/{iyyyy}{iMM}{idd}" };
             ScanConfigParam.IsImageUpload = true;
             ScanConfigParam.IsUploadByFree = false;
             ScanWorkingParam.IsLoggedIn = true;
             ServicesTool.UploadService.Set(ScanUtil.GetFtpParams());
             Assert.True(ServicesTool.UploadService.Connect());
-            File.WriteAllBytes(Path.Combine(pictures, "A1234567_1.jpg"), new byte[1000]);
+            File.WriteAllBytes(Path.Combine(pictures, "JT0001122334455_20240305140304.jpg"), new byte[1000]);
             File.WriteAllBytes(Path.Combine(pictures, "B1234567_2.jpg"), new byte[2000]);
             File.WriteAllBytes(Path.Combine(pictures, "C1234567_3.jpg"), new byte[5 * 1024 * 1024]);
+            var created = File.GetCreationTime(Path.Combine(pictures, "B1234567_2.jpg"));
 
             new UploadTask().ExecuteTask();
+            Assert.Equal(new[] { "B1234567_2.jpg", "JT0001122334455_20240305140304.jpg" }, Directory.GetFiles(pictures).Select(Path.GetFileName).OrderBy(n => n));
 
-            var remote = Path.Combine(root, "Pic", ScanConfigParam.PlatId, DateTime.Now.Year.ToString());
-            Assert.Equal(new[] { "A1234567_1.jpg", "B1234567_2.jpg" }, Directory.GetFiles(remote).Select(Path.GetFileName).OrderBy(n => n));
-            Assert.Equal(2000, new FileInfo(Path.Combine(remote, "B1234567_2.jpg")).Length);
+            ScanConfigParam.Ftp.FtpPwd = "secret";
+            ServicesTool.UploadService.Set(ScanUtil.GetFtpParams());
+            Assert.True(ServicesTool.UploadService.Connect());
+            new UploadTask().ExecuteTask();
+
+            var remote = Path.Combine(root, "Pic", ScanConfigParam.PlatId, created.Year.ToString());
+            Assert.True(File.Exists(Path.Combine(remote, "20240305", "JT0001122334455_20240305140304.jpg")));
+            Assert.Equal(2000, new FileInfo(Path.Combine(remote, created.ToString("yyyyMMdd"), "B1234567_2.jpg")).Length);
             Assert.Empty(Directory.GetFiles(pictures));
         }
 

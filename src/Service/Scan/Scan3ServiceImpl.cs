@@ -82,8 +82,8 @@ namespace TorviTro.Scan.Service.Scan
 
         public void Prepared()
         {
-            // The barcode camera is only used when manual scanning is off; each device is
-            // configured before it is connected.
+            // The barcode camera is only used when manual scanning is off; the barcode camera and
+            // the scale are configured before they connect, the volume camera once connected.
             if (!ScanConfigParam.IsManualScanEnable)
             {
                 ServicesTool.BarcodeService.SetCameraParams(ScanUtil.GetBarcodeParams());
@@ -98,8 +98,8 @@ namespace TorviTro.Scan.Service.Scan
 
             if (ScanConfigParam.IsVolumeEnable)
             {
-                ServicesTool.VolumeService.SetCameraParams(ScanUtil.GetVolumeParams());
                 ServicesTool.VolumeService.ConnectCamera();
+                ServicesTool.VolumeService.SetCameraParams(ScanUtil.GetVolumeParams());
             }
 
             if (ScanConfigParam.IsImageUpload)

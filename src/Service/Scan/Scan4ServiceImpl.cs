@@ -81,8 +81,8 @@ namespace TorviTro.Scan.Service.Scan
             //如果启动体积功能
             if (ScanConfigParam.IsVolumeEnable)
             {
-                ServicesTool.VolumeService.SetCameraParams(ScanUtil.GetVolumeParams());
                 ServicesTool.VolumeService.ConnectCamera();
+                ServicesTool.VolumeService.SetCameraParams(ScanUtil.GetVolumeParams());
             }
 
             //上传图片方式

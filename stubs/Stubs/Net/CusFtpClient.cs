@@ -1,6 +1,6 @@
 // Stand-in for the maker's TorviTro.Net FTP library, on the FluentFTP package: puts each file
 // under the remote folder with its own name, creating missing folders, and reports the local
-// paths that were uploaded.
+// paths that were not uploaded (an empty list when all went); a refused connection throws.
 using System.Collections.Generic;
 using System.Linq;
 using FluentFTP;
@@ -24,7 +24,7 @@ namespace TorviTro.Net.Ftp
 
         public bool UploadFile(string localFile, string remoteDir)
         {
-            return UploadFiles(new List<string> { localFile }, remoteDir).Count == 1;
+            return UploadFiles(new List<string> { localFile }, remoteDir).Count == 0;
         }
 
         public List<string> UploadFiles(List<string> localFiles, string remoteDir)
@@ -32,7 +32,7 @@ namespace TorviTro.Net.Ftp
             using var client = new FtpClient(_host, _user, _pwd, _port);
             client.Connect();
             var results = client.UploadFiles(localFiles, "/" + (remoteDir ?? "").Trim('/'), FtpRemoteExists.Overwrite, true);
-            return results.Where(r => r.IsSuccess).Select(r => r.LocalPath).ToList();
+            return localFiles.Except(results.Where(r => r.IsSuccess).Select(r => r.LocalPath)).ToList();
         }
     }
 }
