@@ -140,8 +140,8 @@ namespace TorviTro.Scan.ViewModels
 
         private void RepeatValidSwitch()
         {
-            // Also stored inverted: a checked switch sets IsRepeatValid to false.
-            ScanConfigParam.IsRepeatValid = !Convert.ToBoolean(IsRepeatValid);
+            // Stored as shown: a checked switch sets IsRepeatValid to true.
+            ScanConfigParam.IsRepeatValid = Convert.ToBoolean(IsRepeatValid);
 
             Logger.LogDebug(nameof(RepeatValidSwitch), IsRepeatValid.ToString());
         }

@@ -31,7 +31,7 @@ namespace TorviTro.Scan.ViewModels
             {
                 return;
             }
-            DataList = _totalDataList.Take(10).ToList();
+            PageUpdated(1);
         }
 
         public long CurrentCount

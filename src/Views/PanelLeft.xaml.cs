@@ -54,6 +54,19 @@ namespace TorviTro.Scan.Views
             InitializeComponent();
             _vm = DataContext as PanelLeftViewModel;
             Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
+        }
+
+        /// <summary>
+        /// Removes the tick handlers that OnLoaded adds, so the next Loaded adds them once again.
+        /// </summary>
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            ServerTimeTickManager.Instance.OnServerTimeTickEvent -= ServerTimeTickEventHandler;
+            ServerTimeTickManager.Instance.OnServerTimeTickEvent -= RefreshEfficiencyHandler;
+            ServerTimeTickManager.Instance.OnServerTimeTickEvent -= RefreshWorkTimeHandler;
+            ServerTimeTickManager.Instance.OnServerTimeTickEvent -= RefreshDiskUsageHandler;
+            ServerTimeTickManager.Instance.OnServerTimeTickEvent -= RefreshPictureCountHandler;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
@@ -217,10 +230,12 @@ namespace TorviTro.Scan.Views
         }
 
         /// <summary>
-        /// A null list adds no buttons. Each call appends, so calling twice duplicates them.
+        /// A null list adds no buttons. Each call replaces the buttons of the call before.
         /// </summary>
         private void OnCreateUi(List<UiButtonInfo> buttons)
         {
+            WpActionList.Children.Clear();
+            _translates.Clear();
             if (buttons == null)
             {
                 return;
@@ -471,10 +486,19 @@ namespace TorviTro.Scan.Views
                 {
                     // The barcode was captured on the UI thread, so edits to the box made during
                     // the scan do not change it.
-                    ServicesTool.ScanService.Scan(barcode);
-                    // Released only after Scan returns normally. An exception from Scan leaves the
-                    // lock set.
-                    ScanWorkingParam.IsLock = false;
+                    try
+                    {
+                        ServicesTool.ScanService.Scan(barcode);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.LogError(nameof(ScanBarcodeEvent), "Catch an exception：" + ex.Message);
+                    }
+                    finally
+                    {
+                        // Released once Scan returns or throws.
+                        ScanWorkingParam.IsLock = false;
+                    }
                 }));
             }
             catch (Exception e)

@@ -158,7 +158,7 @@ namespace TorviTro.Scan.Views
         {
             Execute.OnUiThread(() =>
             {
-                RunBarcodeLog.Text += "[" + key + "]: " + DateTime.Now.ToString("u") + " - " + value + "\n";
+                RunBarcodeLog.Text += "[" + key + "]: " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + value + "\n";
                 RtbBarcodeLog.ScrollToEnd();
             }, true);
         }

@@ -166,7 +166,7 @@ namespace TorviTro.Scan.Views
         {
             Execute.OnUiThread(() =>
             {
-                RunVolumeLog.Text += "[" + key + "]: " + DateTime.Now.ToString("u") + " - " + value + "\n";
+                RunVolumeLog.Text += "[" + key + "]: " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + value + "\n";
                 RtbVolumeLog.ScrollToEnd();
             }, true);
         }

@@ -124,11 +124,11 @@ namespace TorviTro.Scan.Views
         /// <param name="value"></param>
         private void PrintLog(string key, string value)
         {
-            // Appends a timestamped line in "u" format and keeps the log scrolled to the newest
+            // Appends a timestamped line in local time and keeps the log scrolled to the newest
             // entry.
             Execute.OnUiThread(() =>
             {
-                RunWeightLog.Text += "[" + key + "]: " + DateTime.Now.ToString("u") + " - " + value + "\n";
+                RunWeightLog.Text += "[" + key + "]: " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + value + "\n";
                 RtbWeightLog.ScrollToEnd();
             }, true);
         }

@@ -9,7 +9,9 @@ using System.Threading;
 using Newtonsoft.Json;
 using TorviTro.Scan.Common.Bean;
 using TorviTro.Scan.Common.Config;
+using TorviTro.Scan.Components.CameraBarcode.Dh;
 using TorviTro.Scan.Components.CameraVolume.Hk.Bean;
+using TorviTro.Scan.Components.ScaleWeight.Df;
 using TorviTro.Scan.Service.Common;
 using TorviTro.Scan.Task;
 using Xunit;
@@ -120,6 +122,17 @@ namespace TorviTro.Scan.Tests
             Assert.Equal((0, true), ReadWeight(out var reversed));
             Assert.Equal("0001.234", reversed.Weight);
             ServicesTool.WeightService.DisconnectScale();
+
+            // A second connect, as after 5 s of silence, gives up the port the first one opened.
+            var service = new DfWeightScaleService();
+            service.Setting(scale, 9600, 8, true, "+");
+            Assert.True(service.Connect());
+            Assert.True(service.Connect());
+            service.Disconnect();
+            var frames = 0;
+            service.OnScaleCallBackEvent += (s, e) => frames++;
+            Thread.Sleep(500);
+            Assert.Equal(0, frames);
         }
 
         [Fact]
@@ -164,6 +177,18 @@ namespace TorviTro.Scan.Tests
             Assert.True(File.Exists(Path.Combine(remote, "20240305", "JT0001122334455_20240305140304.jpg")));
             Assert.Equal(2000, new FileInfo(Path.Combine(remote, created.ToString("yyyyMMdd"), "B1234567_2.jpg")).Length);
             Assert.Empty(Directory.GetFiles(pictures));
+        }
+
+        [Fact]
+        public void DhCameraRestartedWhileOfflineIsConnectedAgain()
+        {
+            var config = Path.Combine(_dir, "dh.cfg");
+            File.WriteAllText(config, "");
+            var camera = new DhBarcodeCameraControl();
+            camera.Set(new Dictionary<string, object> { { "ConfigPath", config } });
+
+            Assert.True(camera.Reconnect("/bin/true"));
+            Assert.Equal(1, camera.GetStatus());
         }
 
         [Fact]

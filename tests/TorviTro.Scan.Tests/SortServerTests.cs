@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -10,6 +12,9 @@ using TorviTro.Net.Tcp;
 using TorviTro.Scan.Common.Bean;
 using TorviTro.Scan.Common.Config;
 using TorviTro.Scan.Common.Message;
+using TorviTro.Scan.Service;
+using TorviTro.Scan.Service.Scan;
+using TorviTro.Scan.ViewModels;
 using TorviTroCommon.Common.Utils;
 using TorviTroNet.Services.NetClient.Eargs;
 using Xunit;
@@ -70,6 +75,8 @@ namespace TorviTro.Scan.Tests
             var sortInfos = Listen<SortInfo>("UpdateSortInfoEvent");
             ScanWorkingParam.WorkerNumber = "worker7";
             var sortCount = ScanWorkingParam.SortCount;
+            ScanConfigParam.IsRepeatValid = false;
+            new PanelLeftViewModel(null) { IsRepeatValid = true }.RepeatValidSwitchCommand.Execute(null);
             var packet = new PacketInfo { Barcode = "SF1234567890", Weight = "1.25", Length = "30", Width = "20", Height = "10", Volume = "6000" };
 
             ScanServerMsgSender.SendBarcodeRequest(packet, "scanner", 1000);
@@ -83,6 +90,7 @@ namespace TorviTro.Scan.Tests
             Assert.Equal(packet.Uuid, (string)request["uuid"]);
             Assert.Equal("scanner", (string)request["scanDevice"]);
             Assert.Equal(JTokenType.Boolean, request["repeatValid"].Type);
+            Assert.True((bool)request["repeatValid"]);
 
             Assert.True(sortInfos.TryTake(out var sortInfo, 5000));
             Assert.Equal(Server.SlotFor("SF1234567890"), sortInfo.FactualSlot);
@@ -107,6 +115,34 @@ namespace TorviTro.Scan.Tests
             Receive("not json");
             Assert.False(sortInfos.TryTake(out _, 300));
             Assert.Equal(sortCount + 1, ScanWorkingParam.SortCount);
+        }
+
+        [Fact]
+        public void ModeHandlersAnswerTheServerOnlyUntilDisposed()
+        {
+            ScanConfigParam.IsManualScanEnable = true;
+            ScanConfigParam.IsWeightEnable = ScanConfigParam.IsVolumeEnable = ScanConfigParam.IsImageUpload = ScanConfigParam.IsRemindEnable = false;
+            var msgInfos = Listen<SortInfo>("UpdateMsgInfoEvent");
+            const string sortResult = "{\"ServiceName\":\"SortResult\",\"barcode\":\"C12345678\",\"factualSlot\":\"4\",\"weight\":\"2\"}";
+            var services = new IScanService[] { new Scan3ServiceImpl(), new Scan4ServiceImpl() };
+
+            foreach (var service in services) service.Prepared();
+            Receive(sortResult);
+            Assert.Equal(2, Drain(msgInfos).Count(info => info.Weight == "2"));
+
+            foreach (var service in services) service.Dispose();
+            Thread.Sleep(600);
+            Drain(msgInfos);
+            Receive(sortResult);
+            Thread.Sleep(1100);
+            Assert.Empty(Drain(msgInfos));
+        }
+
+        private static List<T> Drain<T>(BlockingCollection<T> received)
+        {
+            var items = new List<T>();
+            while (received.TryTake(out var item)) items.Add(item);
+            return items;
         }
 
         private static void Receive(string json)

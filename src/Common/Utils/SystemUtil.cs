@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using TorviTroCommon.Common.Log;
@@ -91,11 +93,13 @@ namespace TorviTro.Scan.Common.Utils
             Process.GetCurrentProcess().ProcessorAffinity = (IntPtr) coreMask;
         }
 
+        [DllImport("kernel32.dll")]
+        private static extern uint GetCurrentThreadId();
+
         public static void SetThreadAffinity(int coreMask)
         {
-            // Threads[0] is the first entry in the process thread list, not the thread calling
-            // this.
-            Process.GetCurrentProcess().Threads[0]!.ProcessorAffinity = (IntPtr) coreMask;
+            // The entry of the process thread list whose id is the calling OS thread's.
+            Process.GetCurrentProcess().Threads.Cast<ProcessThread>().First(t => t.Id == GetCurrentThreadId()).ProcessorAffinity = (IntPtr) coreMask;
         }
     }
 }

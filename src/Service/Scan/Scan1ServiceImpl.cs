@@ -215,6 +215,7 @@ namespace TorviTro.Scan.Service.Scan
             if (!ScanConfigParam.IsManualScanEnable) ServicesTool.BarcodeService.DisconnectCamera();
             if (IsWeighing) ServicesTool.WeightService.DisconnectScale();
             if (ScanConfigParam.IsImageUpload) ServicesTool.UploadService.Disconnect();
+            ScanServerMsgReceiver.Instance.OnMsgReceivedEvent -= OnMsgReceivedEvent;
         }
     }
 }

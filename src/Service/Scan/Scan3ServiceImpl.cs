@@ -108,8 +108,7 @@ namespace TorviTro.Scan.Service.Scan
                 ServicesTool.UploadService.Connect();
             }
 
-            // Subscribed once per Prepared call; calling it again would handle each server message
-            // twice.
+            // Subscribed once per Prepared call and removed again in Dispose.
             ScanServerMsgReceiver.Instance.OnMsgReceivedEvent += OnMsgReceivedEvent;
         }
 
@@ -207,7 +206,7 @@ namespace TorviTro.Scan.Service.Scan
                             if (result.Equals("true"))
                             {
                                 _binding = false;
-                                VoiceUtil.PlayCopyBarcodeErrorVoice();
+                                VoiceUtil.PlayReceiveSuccessVoice();
                                 string msg = "SmBindingSuccessful".GetLang();
                                 Broadcast.PushBroadcast("UpdateMsgInfoEvent", new SortInfo { Msg = msg });
                                 ShowMsgTips(msg, "Green");
@@ -442,6 +441,8 @@ namespace TorviTro.Scan.Service.Scan
             {
                 ServicesTool.UploadService.Disconnect();
             }
+
+            ScanServerMsgReceiver.Instance.OnMsgReceivedEvent -= OnMsgReceivedEvent;
         }
     }
 }

@@ -30,6 +30,9 @@ namespace TorviTro.Scan.Service.Scan
     /// </summary>
     public class Scan4ServiceImpl : IScanService
     {
+        private EventHandler<EargsTimeTick> _tickHandler;
+        private Timer _remindTimer;
+
         public List<UiWidgetInfo> LoadLeftUi()
         {
             return new List<UiWidgetInfo>
@@ -92,10 +95,9 @@ namespace TorviTro.Scan.Service.Scan
                 ServicesTool.UploadService.Connect();
             }
 
-            // This handler is never removed, and calling Prepared again adds a second one. With
-            // weighing off it still pushes an empty live weight on every tick, which clears the
-            // display.
-            ServerTimeTickManager.Instance.OnServerTimeTickEvent += (sender, tick) =>
+            // This handler is removed again in Dispose. With weighing off it still pushes an empty
+            // live weight on every tick, which clears the display.
+            _tickHandler = (sender, tick) =>
             {
                 if (ScanConfigParam.IsWeightEnable)
                 {
@@ -109,6 +111,7 @@ namespace TorviTro.Scan.Service.Scan
                         new SortInfo {RealTimeWeight = ""});
                 }
             };
+            ServerTimeTickManager.Instance.OnServerTimeTickEvent += _tickHandler;
 
             //监听Tcp服务端发来的消息
             ScanServerMsgReceiver.Instance.OnMsgReceivedEvent += OnMsgReceivedEvent;
@@ -124,7 +127,7 @@ namespace TorviTro.Scan.Service.Scan
 
         private void ScheduleNextReminder(TimeSpan delay)
         {
-            var newTimer = new Timer(delay.TotalMilliseconds);
+            var newTimer = _remindTimer = new Timer(delay.TotalMilliseconds);
             newTimer.Elapsed += (s, e) =>
             {
                 // The timer is stopped and disposed before the dialog shows. Each cycle builds a
@@ -138,9 +141,10 @@ namespace TorviTro.Scan.Service.Scan
                         () =>
                         {
                             // Closing the dialog always lifts the scan block, whatever the dialog
-                            // set it to, and then starts the next cycle with the same delay.
+                            // set it to, and then starts the next cycle with the same delay unless
+                            // the service was disposed meanwhile.
                             ScanWorkingParam.IsBroking = false;
-                            ScheduleNextReminder(delay);
+                            if (_remindTimer != null) ScheduleNextReminder(delay);
                         },
                         ScanConfigParam.RemindShowTimes,
                         ScanConfigParam.RemindCloseBtnShow,
@@ -396,6 +400,20 @@ namespace TorviTro.Scan.Service.Scan
 
             if (ScanConfigParam.IsVolumeEnable)
             {
+                // A typed barcode carries no sizes, so they are read from the volume camera; a
+                // barcode camera's packet already holds its own.
+                if (ScanConfigParam.IsManualScanEnable)
+                {
+                    var volumePacket = ServicesTool.VolumeService.ScanPacket();
+                    if (volumePacket != null)
+                    {
+                        cameraPacketInfo.Length = volumePacket.Length;
+                        cameraPacketInfo.Width = volumePacket.Width;
+                        cameraPacketInfo.Height = volumePacket.Height;
+                        cameraPacketInfo.Volume = volumePacket.Volume;
+                    }
+                }
+
                 double volume = StrUtil.ConvertToDouble(cameraPacketInfo.Volume);
                 double length = StrUtil.ConvertToDouble(cameraPacketInfo.Length);
                 double width = StrUtil.ConvertToDouble(cameraPacketInfo.Width);
@@ -451,6 +469,10 @@ namespace TorviTro.Scan.Service.Scan
             if (ScanConfigParam.IsWeightEnable) ServicesTool.WeightService.DisconnectScale();
             if (ScanConfigParam.IsVolumeEnable) ServicesTool.VolumeService.DisconnectCamera();
             if (ScanConfigParam.IsImageUpload) ServicesTool.UploadService.Disconnect();
+            ServerTimeTickManager.Instance.OnServerTimeTickEvent -= _tickHandler;
+            ScanServerMsgReceiver.Instance.OnMsgReceivedEvent -= OnMsgReceivedEvent;
+            _remindTimer?.Dispose();
+            _remindTimer = null;
         }
     }
 }

@@ -129,8 +129,9 @@ namespace TorviTro.Scan.Service.Scan
 
         public void Dispose()
         {
-            // Only the uploader is connected in Prepared, so it is the only thing released here.
+            // Only the uploader is connected in Prepared, so it is the only device released here.
             if (ScanConfigParam.IsImageUpload) ServicesTool.UploadService.Disconnect();
+            ScanServerMsgReceiver.Instance.OnMsgReceivedEvent -= OnMsgReceivedEvent;
         }
     }
 }

@@ -102,13 +102,13 @@ namespace TorviTro.Scan.Components.CameraBarcode.Dh {
 
     /// <summary>
     /// The camera program is restarted first; if that fails the current connection is left as it
-    /// is.
+    /// is. A camera already offline (status 0) has nothing to disconnect and is connected again.
     /// </summary>
     public bool Reconnect(string name) {
       bool res = _service.RestartCameraProgram(name);
       if (!res) return false;
 
-      res = Disconnect();
+      res = _status == 0 || Disconnect();
       return res && Connect(name);
     }
 

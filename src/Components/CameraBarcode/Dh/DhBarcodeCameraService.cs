@@ -183,8 +183,8 @@ namespace TorviTro.Scan.Components.CameraBarcode.Dh
             if (OnScanCallBackEvent == null)
                 return;
 
-            // Any exception while building or raising the package is caught here, and that scan is
-            // dropped without a log entry.
+            // Any exception while building or raising the package is caught and logged here, and
+            // that scan is dropped.
             try
             {
                 // ReceiveTime is the local clock when this callback runs. CodeTimeStamp carries
@@ -228,8 +228,9 @@ namespace TorviTro.Scan.Components.CameraBarcode.Dh
 
                 EventHandlerTrigger.TriggerEvent(OnScanCallBackEvent, this, pack);
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.LogError("CameraOnCodeHandle", "Catch an exception: " + ex.Message);
             }
         }
 

@@ -373,11 +373,12 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
                         // constructor throws and the whole call returns null.
                         var img = System.Drawing.Image.FromStream(new MemoryStream(imageResult, 0, ret));
                         scanInfo.FileName = fileName;
+                        scanInfo.ImageData?.Dispose();
                         scanInfo.ImageData = img;
 
                         if (isSaveImage)
                         {
-                            System.Drawing.Bitmap imageSource = new System.Drawing.Bitmap(img);
+                            using System.Drawing.Bitmap imageSource = new System.Drawing.Bitmap(img);
                             // Saving needs the Tmp\Volume\ folder relative to the working
                             // directory to already exist, because nothing here creates it.
                             imageSource.Save(TmpDivers + fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
@@ -408,8 +409,8 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
                                 // followed by the encoded image, so decoding starts at offset 4.
                                 // The stored length plus 4 must fit in 1280*800*3 bytes, or the
                                 // call throws.
-                                var img_RGB = System.Drawing.Image.FromStream(new MemoryStream(rgbData, 4, BitConverter.ToInt32(rgbData, 0)));
-                                System.Drawing.Bitmap imageSource = new System.Drawing.Bitmap(img_RGB);
+                                using var img_RGB = System.Drawing.Image.FromStream(new MemoryStream(rgbData, 4, BitConverter.ToInt32(rgbData, 0)));
+                                using System.Drawing.Bitmap imageSource = new System.Drawing.Bitmap(img_RGB);
                                 var fileNameRgb = $"rgb_{i}.png";
                                 imageSource.Save(TmpDivers + fileNameRgb, System.Drawing.Imaging.ImageFormat.Png);
                             }
@@ -419,8 +420,8 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
                                 // Same layout as the RGB buffer: a four-byte length prefix, then
                                 // the encoded image. The stored length plus 4 must fit in
                                 // 1280*800*2 bytes.
-                                var img_Depth = System.Drawing.Image.FromStream(new MemoryStream(depthData, 4, BitConverter.ToInt32(depthData, 0)));
-                                System.Drawing.Bitmap imageSourceDepth = new System.Drawing.Bitmap(img_Depth);
+                                using var img_Depth = System.Drawing.Image.FromStream(new MemoryStream(depthData, 4, BitConverter.ToInt32(depthData, 0)));
+                                using System.Drawing.Bitmap imageSourceDepth = new System.Drawing.Bitmap(img_Depth);
                                 var fileNameDepth = $"depth_{i}.png";
                                 imageSourceDepth.Save(TmpDivers + fileNameDepth, System.Drawing.Imaging.ImageFormat.Png);
                             }

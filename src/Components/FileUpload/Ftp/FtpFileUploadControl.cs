@@ -198,10 +198,11 @@ namespace TorviTro.Scan.Components.FileUpload.Ftp
         /// 状态
         /// </summary>
         /// <returns>1:空闲 0:正在使用</returns>
-        private int _status = 0;
+        private int _status = 1;
         public int GetStatus()
         {
-            // Nothing in this class changes the status, so it stays 0 for the object's lifetime.
+            // Nothing in this class changes the status, so it stays 1 (idle) for the object's
+            // lifetime; uploads run to the end inside the calls that start them.
             return _status;
         }
 

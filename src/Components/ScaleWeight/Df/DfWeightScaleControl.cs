@@ -77,8 +77,9 @@ namespace TorviTro.Scan.Components.ScaleWeight.Df
             if (ret)
             {
                 _status = (int)DeviceStatusEnum.Waiting;
-                // The callback is attached only after a successful connect and is detached again
-                // in Disconnect.
+                // The callback is attached only after a successful connect, once however often that
+                // happens, and is detached again in Disconnect.
+                _service.OnScaleCallBackEvent -= ServiceOnOnScaleCallBackEvent;
                 _service.OnScaleCallBackEvent += ServiceOnOnScaleCallBackEvent;
             }
             return ret;
@@ -135,10 +136,14 @@ namespace TorviTro.Scan.Components.ScaleWeight.Df
 
         private bool StableWeight(string weight)
         {
-            // Readings below the threshold mean the scale is empty, so the last stable result is
-            // cleared.
+            // Readings below the threshold mean the scale is empty, so the last stable result and
+            // the readings of the last item are cleared.
             if (StrUtil.ConvertToDouble(weight) < _threshold)
             {
+                lock (_lo)
+                {
+                    _weightQueue.Clear();
+                }
                 _info = null;
                 _playVoice = true;
                 return false;

@@ -34,7 +34,8 @@ namespace TorviTro.Scan.Components.ScaleWeight.Df
 
             try
             {
-                // Each connect creates a new client; the old one is not closed here.
+                // Each connect creates a new client, after closing the one before.
+                Disconnect();
                 _client = new SerialClient(_portName, _baudRate, _dataBit, _autoConnect, _end);
                 _client.Start();
                 // The handler is attached after Start, so messages arriving in between are not
