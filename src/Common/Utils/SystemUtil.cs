@@ -99,7 +99,8 @@ namespace TorviTro.Scan.Common.Utils
         public static void SetThreadAffinity(int coreMask)
         {
             // The entry of the process thread list whose id is the calling OS thread's.
-            Process.GetCurrentProcess().Threads.Cast<ProcessThread>().First(t => t.Id == GetCurrentThreadId()).ProcessorAffinity = (IntPtr) coreMask;
+            var threadId = GetCurrentThreadId();
+            Process.GetCurrentProcess().Threads.Cast<ProcessThread>().First(t => t.Id == threadId).ProcessorAffinity = (IntPtr) coreMask;
         }
     }
 }
