@@ -6,7 +6,6 @@ using TorviTro.Scan.Common.Utils;
 using TorviTroCommon.Common.Log;
 using TorviTroCommon.Common.Threads;
 using TorviTroCommon.Common.Utils;
-using CommonLogger = TorviTroCommon.Common.Log.Logger;
 
 namespace TorviTro.Scan.Task
 {
@@ -24,12 +23,12 @@ namespace TorviTro.Scan.Task
             {
                 if (ScanWorkingParam.ImageCacheQueue.Count > 0)
                 {
-                    CommonLogger.LogInfo(TaskName, "出队列之前图片数量 " + ScanWorkingParam.ImageCacheQueue.Count);
+                    Logger.LogInfo(TaskName, "出队列之前图片数量 " + ScanWorkingParam.ImageCacheQueue.Count);
                     PacketInfo packetInfo = ScanWorkingParam.ImageCacheQueue.Dequeue();
-                    CommonLogger.LogInfo(TaskName, "出队列之后图片数量 " + ScanWorkingParam.ImageCacheQueue.Count);
+                    Logger.LogInfo(TaskName, "出队列之后图片数量 " + ScanWorkingParam.ImageCacheQueue.Count);
                     string realBarcode = string.Join(",", packetInfo.BarcodeList);
 
-                    CommonLogger.LogInfo(TaskName, "出队列之后对应的条码 " + realBarcode);
+                    Logger.LogInfo(TaskName, "出队列之后对应的条码 " + realBarcode);
                     //防止同一条码的图片被重复保存(正常不会出现这种情况，就是防止被重复发送图片后保存重复图片)
                     if (packetInfo.Uuid.Length > 10 &&
                         !ScanWorkingParam.SavedBarcodeList.Contains(packetInfo.Uuid))
@@ -71,7 +70,7 @@ namespace TorviTro.Scan.Task
                         image = ImageUtil.ResizeBitmapSource(image, 1024, 682);
                         if (image == null)
                         {
-                            CommonLogger.LogError(TaskName, "Image is null " + imageFullName);
+                            Logger.LogError(TaskName, "Image is null " + imageFullName);
                             return;
                         }
 
@@ -99,7 +98,7 @@ namespace TorviTro.Scan.Task
             }
             catch (Exception e)
             {
-                CommonLogger.LogError(TaskName, "【ExecuteTask】： Catch an exception： " + e.Message);
+                Logger.LogError(TaskName, "【ExecuteTask】： Catch an exception： " + e.Message);
             }
             finally
             {

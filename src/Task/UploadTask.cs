@@ -7,7 +7,6 @@ using TorviTro.Scan.Common.Config;
 using TorviTro.Scan.Common.Utils;
 using TorviTroCommon.Common.Log;
 using TorviTroCommon.Common.Threads;
-using CommonLogger = TorviTroCommon.Common.Log.Logger;
 
 namespace TorviTro.Scan.Task
 {
@@ -15,7 +14,7 @@ namespace TorviTro.Scan.Task
     {
         public const string TaskName = "UploadTask";
 
-        private readonly object _lo = new object();
+        private readonly object _lock = new object();
 
         public override void ExecuteTask()
         {
@@ -127,7 +126,7 @@ namespace TorviTro.Scan.Task
             {
                 string path = group.Key;
                 List<string> filePaths = group.Select(f => f.FullName).ToList();
-                CommonLogger.LogDebug("Upload", $"准备批量上传到：{path}, 文件数: {filePaths.Count}");
+                Logger.LogDebug("Upload", $"准备批量上传到：{path}, 文件数: {filePaths.Count}");
                 
                 var failedFiles = ServicesTool.UploadService.Upload(filePaths, path);
                 if (failedFiles != null)
@@ -142,7 +141,7 @@ namespace TorviTro.Scan.Task
                         }
                         catch (Exception ex)
                         {
-                            CommonLogger.LogError("Upload", "删除文件失败: " + uploadedSuccessFile + ", 错误: " + ex.Message);
+                            Logger.LogError("Upload", "删除文件失败: " + uploadedSuccessFile + ", 错误: " + ex.Message);
                         }
                     }
                 }
@@ -152,7 +151,7 @@ namespace TorviTro.Scan.Task
         private void CleanPic(string dir, int deleteCount, int saveMinutes)
         {
             // Serializes cleanups on this instance.
-            lock (_lo)
+            lock (_lock)
             {
                 try
                 {
@@ -194,7 +193,7 @@ namespace TorviTro.Scan.Task
                 }
                 catch (Exception e)
                 {
-                    CommonLogger.LogError("CleanPic", e.ToString());
+                    Logger.LogError("CleanPic", e.ToString());
                 }
             }
         }

@@ -36,7 +36,7 @@ namespace TorviTro.Scan.Views
         /// SortCount at the previous efficiency refresh. It starts at 0, so the first figure covers
         /// everything sorted before that refresh.
         /// </summary>
-        private long _lastPackOnCount;
+        private long _lastSortCount;
         private readonly DateTime _startTime = DateTime.Now;
 
         /// <summary>
@@ -432,11 +432,11 @@ namespace TorviTro.Scan.Views
                 return;
             }
 
-            var tempEfficiency = (ScanWorkingParam.SortCount - _lastPackOnCount) * 60 + "/h";
+            var tempEfficiency = (ScanWorkingParam.SortCount - _lastSortCount) * 60 + "/h";
             Execute.OnUiThread(() => { Efficiency.Content = tempEfficiency; }, false);
             // Stored after the display update so the next figure covers only the following
             // interval.
-            _lastPackOnCount = ScanWorkingParam.SortCount;
+            _lastSortCount = ScanWorkingParam.SortCount;
         }
 
         private void RefreshWorkTimeHandler(object sender, EargsTimeTick args)

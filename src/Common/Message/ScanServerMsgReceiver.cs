@@ -134,11 +134,11 @@ namespace TorviTro.Scan.Common.Message
             // Substring match, case-sensitive: any Result containing "success" counts.
             if (!string.IsNullOrEmpty(res) && res.Contains("success"))
             {
-                string workName = NetMsgUtil.GetElement("userName", jsonObj);
+                string workerName = NetMsgUtil.GetElement("userName", jsonObj);
                 // An empty userName keeps the previous worker name.
-                if (!string.IsNullOrEmpty(workName))
+                if (!string.IsNullOrEmpty(workerName))
                 {
-                    ScanWorkingParam.WorkerName = workName;
+                    ScanWorkingParam.WorkerName = workerName;
                 }
 
                 status = true;

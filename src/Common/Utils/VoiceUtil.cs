@@ -26,7 +26,7 @@ namespace TorviTro.Scan.Common.Utils
         /// <summary>
         /// Each public method below plays one fixed file through this helper.
         /// </summary>
-        private static void PlanVoice(SoundPlayer sound)
+        private static void PlayVoice(SoundPlayer sound)
         {
             try
             {
@@ -36,37 +36,37 @@ namespace TorviTro.Scan.Common.Utils
             }
             catch(Exception e)
             {
-                Logger.LogError("PlanVoice", "Catch an exception:" + e.Message);
+                Logger.LogError("PlayVoice", "Catch an exception:" + e.Message);
             }
         }
 
         public static void PlayReceiveSuccessVoice()
         {
-            PlanVoice(PlayerSuccess);
+            PlayVoice(PlayerSuccess);
         }
 
         public static void PlayReceiveErrorVoice()
         {
-            PlanVoice(PlayerFailed);
+            PlayVoice(PlayerFailed);
         }
 
         public static void PlayLockErrorVoice()
         {
-            PlanVoice(PlayerLock);
+            PlayVoice(PlayerLock);
         }
 
         public static void PlayTongHangErrorVoice()
         {
-            PlanVoice(PlayerTongHang);
+            PlayVoice(PlayerTongHang);
         }
         
         public static void PlayCopyBarcodeErrorVoice()
         {
-            PlanVoice(PlayerCopy);
+            PlayVoice(PlayerCopy);
         }
         public static void PlayUnbindErrorVoice()
         {
-            PlanVoice(PlayerUnbind);
+            PlayVoice(PlayerUnbind);
         }
     }
 }

@@ -120,15 +120,15 @@ namespace TorviTro.Scan.Service.Scan
                 // A payload that is not a JSON object makes this cast throw; the catch below logs
                 // it and the message is dropped.
                 JObject jsonObject = (JObject)JsonConvert.DeserializeObject(respToJson);
-                string ServiceName = NetMsgUtil.GetElement("ServiceName", jsonObject);
+                string serviceName = NetMsgUtil.GetElement("ServiceName", jsonObject);
 
                 // Messages without a ServiceName are ignored.
-                if (string.IsNullOrEmpty(ServiceName))
+                if (string.IsNullOrEmpty(serviceName))
                 {
                     return;
                 }
 
-                switch (ServiceName)
+                switch (serviceName)
                 {
                     case "AckLogin":
                         break;
@@ -276,14 +276,14 @@ namespace TorviTro.Scan.Service.Scan
 
             // When the split yields a first part, it becomes the Uuid and the second part, comma
             // separated, replaces the barcode list, with its first entry as the main barcode.
-            var (barcodes1, barcodes2) = StrUtil.SplitBarcode(barcode);
-            if (!string.IsNullOrEmpty(barcodes1))
+            var (uuid, codes) = StrUtil.SplitBarcode(barcode);
+            if (!string.IsNullOrEmpty(uuid))
             {
-                packetInfo.Uuid = barcodes1;
-                var andes = barcodes2.Split(",");
-                packetInfo.Barcode = andes[0];
-                packetInfo.BarcodeList = new List<string>(andes);
-                barcode = barcodes2;
+                packetInfo.Uuid = uuid;
+                var barArr = codes.Split(",");
+                packetInfo.Barcode = barArr[0];
+                packetInfo.BarcodeList = new List<string>(barArr);
+                barcode = codes;
             }
 
             // If an enabled scale or volume camera is not connected, the parcel is not sent; the

@@ -353,8 +353,8 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
                             byte[] errorMes = new byte[256];
                             int[] errorCode = new int[1];
 
-                            var ret2 = GetErrorMesAndCode(errorMes, errorCode);
-                            if (ret2 > 0)
+                            var errorRet = GetErrorMesAndCode(errorMes, errorCode);
+                            if (errorRet > 0)
                             {
                                 // The whole 256-byte buffer is decoded, so any trailing zero bytes
                                 // after the message stay in ErrorMsg.
@@ -381,8 +381,8 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
                             using System.Drawing.Bitmap imageSource = new System.Drawing.Bitmap(img);
                             // Saving needs the Tmp\Volume\ folder relative to the working
                             // directory to already exist, because nothing here creates it.
-                            imageSource.Save(TmpDivers + fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
-                            scanInfo.FilePath = TmpDivers + fileName;
+                            imageSource.Save(TmpDir + fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            scanInfo.FilePath = TmpDir + fileName;
                         }
 
                         if (scanType == 1 || scanType == 4)
@@ -409,10 +409,10 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
                                 // followed by the encoded image, so decoding starts at offset 4.
                                 // The stored length plus 4 must fit in 1280*800*3 bytes, or the
                                 // call throws.
-                                using var img_RGB = System.Drawing.Image.FromStream(new MemoryStream(rgbData, 4, BitConverter.ToInt32(rgbData, 0)));
-                                using System.Drawing.Bitmap imageSource = new System.Drawing.Bitmap(img_RGB);
+                                using var imgRgb = System.Drawing.Image.FromStream(new MemoryStream(rgbData, 4, BitConverter.ToInt32(rgbData, 0)));
+                                using System.Drawing.Bitmap imageSource = new System.Drawing.Bitmap(imgRgb);
                                 var fileNameRgb = $"rgb_{i}.png";
-                                imageSource.Save(TmpDivers + fileNameRgb, System.Drawing.Imaging.ImageFormat.Png);
+                                imageSource.Save(TmpDir + fileNameRgb, System.Drawing.Imaging.ImageFormat.Png);
                             }
 
                             if (isSaveDepthImage)
@@ -420,10 +420,10 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
                                 // Same layout as the RGB buffer: a four-byte length prefix, then
                                 // the encoded image. The stored length plus 4 must fit in
                                 // 1280*800*2 bytes.
-                                using var img_Depth = System.Drawing.Image.FromStream(new MemoryStream(depthData, 4, BitConverter.ToInt32(depthData, 0)));
-                                using System.Drawing.Bitmap imageSourceDepth = new System.Drawing.Bitmap(img_Depth);
+                                using var imgDepth = System.Drawing.Image.FromStream(new MemoryStream(depthData, 4, BitConverter.ToInt32(depthData, 0)));
+                                using System.Drawing.Bitmap imageSourceDepth = new System.Drawing.Bitmap(imgDepth);
                                 var fileNameDepth = $"depth_{i}.png";
-                                imageSourceDepth.Save(TmpDivers + fileNameDepth, System.Drawing.Imaging.ImageFormat.Png);
+                                imageSourceDepth.Save(TmpDir + fileNameDepth, System.Drawing.Imaging.ImageFormat.Png);
                             }
                         }
                     }
@@ -456,23 +456,23 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
             try
             {
                 byte[] imageData = new byte[1280 * 800 * 3];
-                int ret2 = GetImage(imageData);
+                int imageRet = GetImage(imageData);
                 // Here 0 means success, unlike the measurement calls, where a positive return
                 // means success. Any other value returns null.
-                if (ret2 == 0)
+                if (imageRet == 0)
                 {
                     // The frame is assumed to be exactly 1280x800 BGR, 3 bytes per pixel. A
                     // Format24bppRgb stride of 3840 is already a multiple of 4, so one straight
                     // copy of the whole buffer fits the locked bits.
                     System.Drawing.Bitmap outputImg = new System.Drawing.Bitmap(1280, 800,
                         System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-                    System.Drawing.Rectangle m_newBmpLock = new System.Drawing.Rectangle(0, 0, outputImg.Width,
+                    System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, outputImg.Width,
                         outputImg.Height);
-                    System.Drawing.Imaging.BitmapData m_outPutImage = outputImg.LockBits(m_newBmpLock,
+                    System.Drawing.Imaging.BitmapData bitmapData = outputImg.LockBits(rect,
                         System.Drawing.Imaging.ImageLockMode.ReadWrite, outputImg.PixelFormat);
-                    IntPtr point = m_outPutImage.Scan0;
+                    IntPtr point = bitmapData.Scan0;
                     Marshal.Copy(imageData, 0, point, imageData.Length);
-                    outputImg.UnlockBits(m_outPutImage);
+                    outputImg.UnlockBits(bitmapData);
 
                     if (isSave)
                     {
@@ -498,7 +498,7 @@ namespace TorviTro.Scan.Components.CameraVolume.Hk
         /// The folder is relative to the working directory, and images saved by TriggerScan go
         /// here.
         /// </summary>
-        private const string TmpDivers = @"Tmp\Volume\";
+        private const string TmpDir = @"Tmp\Volume\";
 
         /// <summary>
         /// 断开程序 - 关闭设备，杀死进程

@@ -15,7 +15,7 @@ namespace TorviTro.Scan.Components.ScaleWeight.Df
         private readonly DfWeightScaleService _service = new DfWeightScaleService();
         private int _status = (int)DeviceStatusEnum.Invalid;
         private PacketInfo _info = null;
-        private readonly object _lo = new object();
+        private readonly object _lock = new object();
         /// <summary>
         /// Sliding window of recent readings whose size is kept to _stabilityCount.
         /// </summary>
@@ -140,7 +140,7 @@ namespace TorviTro.Scan.Components.ScaleWeight.Df
             // the readings of the last item are cleared.
             if (StrUtil.ConvertToDouble(weight) < _threshold)
             {
-                lock (_lo)
+                lock (_lock)
                 {
                     _weightQueue.Clear();
                 }
@@ -151,7 +151,7 @@ namespace TorviTro.Scan.Components.ScaleWeight.Df
 
             try
             {
-                lock (_lo)
+                lock (_lock)
                 {
                     _weightQueue.Enqueue(double.Parse(weight));
 
