@@ -48,7 +48,7 @@ namespace TorviTro.Scan.Task
                             imageName = StrUtil.Replace(imageName, "list", string.Join(",", packetInfo.BarcodeList));
                             // A new Random each call; the value is always in 1000..9999, four
                             // digits.
-                            imageName = StrUtil.Replace(imageName, "random", new System.Random().Next(1000, 10000).ToString());
+                            imageName = StrUtil.Replace(imageName, "random", new Random().Next(1000, 10000).ToString());
                             imageName = StrUtil.Replace(imageName, "uuid", packetInfo.Uuid);
                             imageName = StrUtil.Replace(imageName, "yyyy", packetInfo.ReceiveTime.Year.ToString());
                             imageName = StrUtil.Replace(imageName, "MM", packetInfo.ReceiveTime.Month.ToString("D2"));
@@ -65,9 +65,8 @@ namespace TorviTro.Scan.Task
                         var imageFullName =ScanConfigParam.LocalPicDir + imageName;
 
                         // DISPLAY
-                        var image = packetInfo.ImageData1;
                         // The saved file is the resized copy, not the original capture.
-                        image = ImageUtil.ResizeBitmapSource(image, 1024, 682);
+                        var image = ImageUtil.ResizeBitmapSource(packetInfo.ImageData1, 1024, 682);
                         if (image == null)
                         {
                             Logger.LogError(TaskName, "Image is null " + imageFullName);

@@ -168,12 +168,7 @@ namespace TorviTro.Scan.Task
 
                     foreach (FileInfo fileInfo in directoryInfo.GetFiles())
                     {
-                        DateTime dateTime = fileInfo.CreationTime;
-                        DateTime nowTime = DateTime.Now;
-
-                        TimeSpan timeSpan = nowTime.Subtract(dateTime);
-                        double value = timeSpan.TotalMinutes;
-                        if (value > saveMinutes)
+                        if ((DateTime.Now - fileInfo.CreationTime).TotalMinutes > saveMinutes)
                         {
                             count++;
                             // Stops after deleteCount old files; the rest wait for the next call.

@@ -1,4 +1,3 @@
-using System;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Regions;
@@ -84,7 +83,7 @@ namespace TorviTro.Scan.ViewModels
         /// </summary>
         private void ManualScanSwitch()
         {
-            ScanConfigParam.IsManualScanEnable = Convert.ToBoolean(IsManualScan);
+            ScanConfigParam.IsManualScanEnable = IsManualScan;
 
             Logger.LogDebug(nameof(ManualScanSwitch), IsManualScan.ToString());
         }
@@ -97,7 +96,7 @@ namespace TorviTro.Scan.ViewModels
 
         private void WeightSwitch()
         {
-            ScanConfigParam.IsWeightEnable = Convert.ToBoolean(IsWeight);
+            ScanConfigParam.IsWeightEnable = IsWeight;
 
             Logger.LogDebug(nameof(WeightSwitch), IsWeight.ToString());
         }
@@ -110,7 +109,7 @@ namespace TorviTro.Scan.ViewModels
 
         private void VolumeSwitch()
         {
-            ScanConfigParam.IsVolumeEnable = Convert.ToBoolean(IsVolume);
+            ScanConfigParam.IsVolumeEnable = IsVolume;
 
             Logger.LogDebug(nameof(VolumeSwitch), IsVolume.ToString());
         }
@@ -127,7 +126,7 @@ namespace TorviTro.Scan.ViewModels
         /// </summary>
         private void NormalParcelSwitch()
         {
-            ScanWorkingParam.IsNormalParcelEnable = !Convert.ToBoolean(IsNormalParcel);
+            ScanWorkingParam.IsNormalParcelEnable = !IsNormalParcel;
 
             Logger.LogDebug(nameof(NormalParcelSwitch), IsNormalParcel.ToString());
         }
@@ -141,7 +140,7 @@ namespace TorviTro.Scan.ViewModels
         private void RepeatValidSwitch()
         {
             // Stored as shown: a checked switch sets IsRepeatValid to true.
-            ScanConfigParam.IsRepeatValid = Convert.ToBoolean(IsRepeatValid);
+            ScanConfigParam.IsRepeatValid = IsRepeatValid;
 
             Logger.LogDebug(nameof(RepeatValidSwitch), IsRepeatValid.ToString());
         }

@@ -339,16 +339,13 @@ namespace TorviTro.Scan.Views
                 _counter.Add(name, 0);
             }
 
-            var count = _counter[name];
-            if (count < max)
+            if (_counter[name] < max)
             {
-                count = count + 1;
-                _counter[name] = count;
+                _counter[name]++;
                 return false;
             }
 
-            count = 0;
-            _counter[name] = count;
+            _counter[name] = 0;
             return true;
         }
 
@@ -441,8 +438,7 @@ namespace TorviTro.Scan.Views
 
         private void RefreshWorkTimeHandler(object sender, EargsTimeTick args)
         {
-            var tempCur = DateTime.Now;
-            var timeSpan = tempCur.Subtract(_startTime);
+            var timeSpan = DateTime.Now - _startTime;
             // Hours is the hours component of the span, 0 to 23. Whole days are not shown.
             var tempTime = $"{timeSpan.Hours:D2}:{timeSpan.Minutes:D2}:{timeSpan.Seconds:D2}";
             Execute.OnUiThread(() => { WorkingTime.Content = tempTime; }, false);

@@ -132,8 +132,8 @@ namespace TorviTro.Scan.Service.Scan
             {
                 // The timer is stopped and disposed before the dialog shows. Each cycle builds a
                 // new timer, so none is reused.
-                newTimer?.Stop();
-                newTimer?.Dispose();
+                newTimer.Stop();
+                newTimer.Dispose();
 
                 Execute.OnUiThread(() =>
                 {

@@ -58,9 +58,9 @@ namespace TorviTro.Scan.Components.CameraBarcode.Dh
 
                 //注册回调
                 _camera.AttachCameraDisconnectCB();
-                var detachAllCameraCodeInfoCb = _camera.AttachAllCameraCodeinfoCB();
-                var detachIpcCombineInfoCb = _camera.AttachIpcCombineInfoCB();
-                var attachRealImageCb = _camera.AttachRealImageCB();
+                _camera.AttachAllCameraCodeinfoCB();
+                _camera.AttachIpcCombineInfoCB();
+                _camera.AttachRealImageCB();
 
                 // Managed handlers are subscribed only once Start returns 0. A failed start
                 // therefore leaves none of them attached.
@@ -166,8 +166,7 @@ namespace TorviTro.Scan.Components.CameraBarcode.Dh
         public bool CameraSoftTrigger()
         {
             // Only status 0 counts as a successful trigger.
-            var stats = _camera.CameraSoftTrigger();
-            return 0 == stats;
+            return _camera.CameraSoftTrigger() == 0;
         }
 
         #region 事件的处理

@@ -125,13 +125,11 @@ namespace TorviTro.Scan.Components.ScaleWeight.Df
                 return;
             }
 
-            PacketInfo info = new PacketInfo()
+            _info = new PacketInfo()
             {
                 Weight = msg,
                 ReceiveTime = DateTime.Now
             };
-
-            _info = info;
         }
 
         private bool StableWeight(string weight)
