@@ -75,7 +75,7 @@ namespace TorviTro.Scan.Task
 
                         ImageUtil.Save(image, imageFullName);
                         
-                        Broadcast.PushBroadcast("UpdateImageEvent", imageFullName);
+                        Broadcast.PushBroadcast(BroadcastTool.UpdateImageEvent, imageFullName);
 
                         if (packetInfo.ImageData1 != null)
                         {

@@ -5,6 +5,7 @@ using System.Windows.Media.Imaging;
 using TorviTroCommon.Common.Common;
 using TorviTroCommon.Common.Log;
 using TorviTroCommon.Common.Utils;
+using TorviTro.Scan.Common.Config;
 
 namespace TorviTro.Scan.Views
 {
@@ -16,8 +17,8 @@ namespace TorviTro.Scan.Views
         public PanelImage()
         {
             InitializeComponent();
-            Broadcast.UninstallBroadcast("UpdateImageEvent");
-            Broadcast.RegisterBroadcast<string>("UpdateImageEvent", OnUpdateImageEvent);
+            Broadcast.UninstallBroadcast(BroadcastTool.UpdateImageEvent);
+            Broadcast.RegisterBroadcast<string>(BroadcastTool.UpdateImageEvent, OnUpdateImageEvent);
         }
 
         /// <summary>

@@ -102,11 +102,11 @@ namespace TorviTro.Scan.Views
 
             // Loaded can fire more than once. Uninstalling first keeps a single handler per
             // broadcast.
-            Broadcast.UninstallBroadcast("UpdateSortInfoEvent");
-            Broadcast.RegisterBroadcast<SortInfo>("UpdateSortInfoEvent", OnUpdateSortInfoEvent);
+            Broadcast.UninstallBroadcast(BroadcastTool.UpdateSortInfoEvent);
+            Broadcast.RegisterBroadcast<SortInfo>(BroadcastTool.UpdateSortInfoEvent, OnUpdateSortInfoEvent);
 
-            Broadcast.UninstallBroadcast("UpdateMsgInfoEvent");
-            Broadcast.RegisterBroadcast<SortInfo>("UpdateMsgInfoEvent", OnUpdateMsgInfoEvent);
+            Broadcast.UninstallBroadcast(BroadcastTool.UpdateMsgInfoEvent);
+            Broadcast.RegisterBroadcast<SortInfo>(BroadcastTool.UpdateMsgInfoEvent, OnUpdateMsgInfoEvent);
 
             OnUpdateUi(ServicesTool.ScanService.LoadLeftUi());
             OnCreateUi(ServicesTool.ScanService.LoadActionUi());

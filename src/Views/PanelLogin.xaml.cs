@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Prism.Regions;
 using TorviTro.Language.Extension;
+using TorviTro.Scan.Common.Config;
 using TorviTro.Scan.Common.Message;
 using TorviTroCommon.Common.Common;
 using TorviTroCommon.Common.Utils;
@@ -16,8 +17,8 @@ namespace TorviTro.Scan.Views
         public PanelLogin()
         {
             InitializeComponent();
-            Broadcast.UninstallBroadcast("LoginEvent");
-            Broadcast.RegisterBroadcast<bool>("LoginEvent", OnLoginEvent);
+            Broadcast.UninstallBroadcast(BroadcastTool.LoginEvent);
+            Broadcast.RegisterBroadcast<bool>(BroadcastTool.LoginEvent, OnLoginEvent);
         }
 
         private void BtnLogin_OnClick(object sender, RoutedEventArgs e)

@@ -7,6 +7,7 @@ using TorviTroCommon.Common.Utils;
 using System.Windows;
 using System.Windows.Controls;
 using TorviTro.Language.Extension;
+using TorviTro.Scan.Common.Config;
 using HandyControl.Data;
 
 namespace TorviTro.Scan.Views
@@ -27,8 +28,8 @@ namespace TorviTro.Scan.Views
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            Broadcast.UninstallBroadcast("UpdateRecordEvent");
-            Broadcast.RegisterBroadcast<int>("UpdateRecordEvent", OnUpdateRecordEvent);
+            Broadcast.UninstallBroadcast(BroadcastTool.UpdateRecordEvent);
+            Broadcast.RegisterBroadcast<int>(BroadcastTool.UpdateRecordEvent, OnUpdateRecordEvent);
         }
 
         /// <summary>

@@ -119,7 +119,7 @@ namespace TorviTro.Scan.Common.Message
             }
 
             //发送工控机分拣结果信息
-            Broadcast.PushBroadcast("UpdateSortInfoEvent", new SortInfo
+            Broadcast.PushBroadcast(BroadcastTool.UpdateSortInfoEvent, new SortInfo
             {
                 Barcode = "",
                 Msg = msg,
@@ -145,7 +145,7 @@ namespace TorviTro.Scan.Common.Message
             }
 
             // False is sent for a missing or failed Result.
-            Broadcast.PushBroadcast("LoginEvent", status);
+            Broadcast.PushBroadcast(BroadcastTool.LoginEvent, status);
         }
     }
 }

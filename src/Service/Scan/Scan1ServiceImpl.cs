@@ -156,7 +156,7 @@ namespace TorviTro.Scan.Service.Scan
 
             if (IsWeighing && ServicesTool.WeightService.GetStatus() == 0)
             {
-                Broadcast.PushBroadcast("UpdateMsgInfoEvent", new SortInfo {Msg = "请重启程序以初始化称重模块"});
+                Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, new SortInfo {Msg = "请重启程序以初始化称重模块"});
                 Thread.Sleep(3000);
                 return;
             }
@@ -192,7 +192,7 @@ namespace TorviTro.Scan.Service.Scan
             if (IsWeighing && !ScanUtil.GetWeight(packetInfo, (i, s) =>
                 {
                     Logger.LogError(nameof(Scan), $"[{barcode}] {s}");
-                    Broadcast.PushBroadcast("UpdateMsgInfoEvent", new SortInfo {Msg = s});
+                    Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, new SortInfo {Msg = s});
                     if (i == 3)
                     {
                         VoiceUtil.PlayReceiveErrorVoice();
@@ -205,8 +205,8 @@ namespace TorviTro.Scan.Service.Scan
             packetInfo.Barcode = barcode;
             ScanUtil.SendMessage(packetInfo, ScanConfigParam.IsManualScanEnable ? "scanner" : "camera", 1000);
 
-            Broadcast.PushBroadcast("UpdateRecordEvent", 1);
-            Broadcast.PushBroadcast("UpdateMsgInfoEvent", ScanUtil.CreateSortInfo(packetInfo));
+            Broadcast.PushBroadcast(BroadcastTool.UpdateRecordEvent, 1);
+            Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, ScanUtil.CreateSortInfo(packetInfo));
             Logger.LogInfo(nameof(Scan), $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff}发送条码  {barcode} 重量：{packetInfo.Weight}");
         }
 

@@ -137,7 +137,7 @@ namespace TorviTro.Scan.Service.Scan
                             //分拣结果
                             var weight = NetMsgUtil.GetElement("weight", jsonObject);
                             SortInfo sortInfo = new SortInfo { Weight = weight };
-                            Broadcast.PushBroadcast("UpdateMsgInfoEvent", sortInfo);
+                            Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, sortInfo);
 
                             var barcode = NetMsgUtil.GetElement("barcode", jsonObject);
                             var factualSlot = NetMsgUtil.GetElement("factualSlot", jsonObject);
@@ -189,7 +189,7 @@ namespace TorviTro.Scan.Service.Scan
                         {
                             var weight = NetMsgUtil.GetElement("weight", jsonObject);
                             SortInfo sortInfo = new SortInfo { Weight = weight };
-                            Broadcast.PushBroadcast("UpdateMsgInfoEvent", sortInfo);
+                            Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, sortInfo);
                         }
                         break;
                     case "PlatBinding":
@@ -208,7 +208,7 @@ namespace TorviTro.Scan.Service.Scan
                                 _binding = false;
                                 VoiceUtil.PlayReceiveSuccessVoice();
                                 string msg = "SmBindingSuccessful".GetLang();
-                                Broadcast.PushBroadcast("UpdateMsgInfoEvent", new SortInfo { Msg = msg });
+                                Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, new SortInfo { Msg = msg });
                                 ShowMsgTips(msg, "Green");
                             }
                         }
@@ -291,14 +291,14 @@ namespace TorviTro.Scan.Service.Scan
             if (ScanConfigParam.IsWeightEnable && ServicesTool.WeightService.GetStatus() == 0)
             {
                 Broadcast.PushBroadcast(
-                    "UpdateMsgInfoEvent",
+                    BroadcastTool.UpdateMsgInfoEvent,
                     new SortInfo { Msg = "请重启程序以初始化称重模块" });
                 Thread.Sleep(3000);
             }
             else if (ScanConfigParam.IsVolumeEnable && ServicesTool.VolumeService.GetStatus() == 0)
             {
                 Broadcast.PushBroadcast(
-                    "UpdateMsgInfoEvent",
+                    BroadcastTool.UpdateMsgInfoEvent,
                     new SortInfo { Msg = "请重启程序以初始化体积模块" });
                 Thread.Sleep(3000);
             }
@@ -344,7 +344,7 @@ namespace TorviTro.Scan.Service.Scan
                 {
                     string content = "ScanningDisabled".GetLang();
                     Broadcast.PushBroadcast(
-                        "UpdateMsgInfoEvent",
+                        BroadcastTool.UpdateMsgInfoEvent,
                         new SortInfo { Msg = content });
                     ShowMsgTips(content, "Red");
                     return;
@@ -357,7 +357,7 @@ namespace TorviTro.Scan.Service.Scan
                     bool hasWeight = ScanUtil.GetWeight(packetInfo, (i, s) =>
                     {
                         Logger.LogError("Scan", $"[{barcode}] {s}");
-                        Broadcast.PushBroadcast("UpdateMsgInfoEvent", new SortInfo { Msg = s });
+                        Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, new SortInfo { Msg = s });
                         if (i == 3)
                         {
                             VoiceUtil.PlayReceiveErrorVoice();
@@ -372,7 +372,7 @@ namespace TorviTro.Scan.Service.Scan
                     }
                     var subTimeWeight = DateTime.Now - time;
                     Logger.LogDebug("Scan", $"[{barcode}] 称重完成： {packetInfo.Weight}, 耗时： {subTimeWeight.TotalMilliseconds:F0}ms");
-                    Broadcast.PushBroadcast("UpdateMsgInfoEvent", new SortInfo { Msg = "重量就绪！耗时： " + subTimeWeight.TotalMilliseconds.ToString("F0") + "ms" });
+                    Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, new SortInfo { Msg = "重量就绪！耗时： " + subTimeWeight.TotalMilliseconds.ToString("F0") + "ms" });
                 }
 
                 // Defaults are filled before the volume step so a parcel sent without volume
@@ -389,7 +389,7 @@ namespace TorviTro.Scan.Service.Scan
                     bool hasVolume = ScanUtil.GetVolume(packetInfo, (i, s) =>
                     {
                         Logger.LogError("Scan", $"[{barcode}] {s}");
-                        Broadcast.PushBroadcast("UpdateMsgInfoEvent", new SortInfo { Msg = s });
+                        Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, new SortInfo { Msg = s });
                         if (i == 3)
                         {
                             VoiceUtil.PlayReceiveErrorVoice();
@@ -401,7 +401,7 @@ namespace TorviTro.Scan.Service.Scan
                         return;
                     var subTimeVolume = DateTime.Now - timeVolume;
                     Logger.LogDebug("Scan", $"[{barcode}] 体积就绪： {packetInfo.Volume}, 耗时： {subTimeVolume.TotalMilliseconds:F0}ms");
-                    Broadcast.PushBroadcast("UpdateMsgInfoEvent", new SortInfo { Msg = "体积就绪! 耗时： " + subTimeVolume.TotalMilliseconds.ToString("F0") + "ms" });
+                    Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, new SortInfo { Msg = "体积就绪! 耗时： " + subTimeVolume.TotalMilliseconds.ToString("F0") + "ms" });
                 }
 
                 Logger.LogDebug("Scan", $"[{barcode}] 准备发送请求");
@@ -410,9 +410,9 @@ namespace TorviTro.Scan.Service.Scan
                 ScanUtil.SendMessage(packetInfo, type, 1);
 
                 //叠加记录数
-                Broadcast.PushBroadcast("UpdateRecordEvent", 1);
+                Broadcast.PushBroadcast(BroadcastTool.UpdateRecordEvent, 1);
 
-                Broadcast.PushBroadcast("UpdateMsgInfoEvent", ScanUtil.CreateSortInfo(packetInfo));
+                Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, ScanUtil.CreateSortInfo(packetInfo));
                 Logger.LogInfo("Scan", $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff}发送条码  {barcode} 重量：{packetInfo.Weight} 体积：{packetInfo.Volume}");
             }
         }

@@ -102,12 +102,12 @@ namespace TorviTro.Scan.Service.Scan
                 if (ScanConfigParam.IsWeightEnable)
                 {
                     //4号程序 实时重量
-                    Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                    Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                         new SortInfo {RealTimeWeight = ServicesTool.WeightService.Watch()});
                 }
                 else
                 {
-                    Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                    Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                         new SortInfo {RealTimeWeight = ""});
                 }
             };
@@ -192,7 +192,7 @@ namespace TorviTro.Scan.Service.Scan
 
                     case "SortResult":
                         var weight = NetMsgUtil.GetElement("weight", jObject);
-                        Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                        Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                             new SortInfo {Weight = weight});
 
                         //4号程序 称重反馈分拣结果
@@ -230,7 +230,7 @@ namespace TorviTro.Scan.Service.Scan
 
                     case "GetWeight":
                         weight = NetMsgUtil.GetElement("weight", jObject);
-                        Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                        Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                             new SortInfo {Weight = weight});
                         break;
                 }
@@ -302,7 +302,7 @@ namespace TorviTro.Scan.Service.Scan
             //如果启动称重功能
             if (ScanConfigParam.IsWeightEnable && ServicesTool.WeightService.GetStatus() == 0)
             {
-                Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                     new SortInfo {Msg = "请重启程序以初始化称重模块"});
                 // This sleep blocks the calling thread for 3 s, so a missing module slows down
                 // repeated scans rather than failing each one fast.
@@ -314,7 +314,7 @@ namespace TorviTro.Scan.Service.Scan
             //如果启动体积功能
             if (ScanConfigParam.IsVolumeEnable && ServicesTool.VolumeService.GetStatus() == 0)
             {
-                Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                     new SortInfo {Msg = "请重启程序以初始化体积模块"});
                 Thread.Sleep(3000);
 
@@ -365,7 +365,7 @@ namespace TorviTro.Scan.Service.Scan
                 if (weightPacket == null)
                 {
                     Logger.LogError(nameof(Scan), $"[{barcode}] 暂无重量信息");
-                    Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                    Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                         new SortInfo {Msg = "暂无重量信息"});
                     TipUtil.CreateTip("无重量", 2);
 
@@ -384,7 +384,7 @@ namespace TorviTro.Scan.Service.Scan
                 {
                     var apiWeightErr = apiWeightCheck == 1 ? "重量超轻" : "重量超重";
                     Logger.LogError(nameof(Scan), $"[{barcode}] {apiWeightErr}：{weightPacket.Weight}");
-                    Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                    Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                         new SortInfo {Msg = apiWeightErr + "：" + weightPacket.Weight});
                     TipUtil.CreateTip(apiWeightErr, 2);
 
@@ -394,7 +394,7 @@ namespace TorviTro.Scan.Service.Scan
                 cameraPacketInfo.Weight = weightPacket.Weight;
                 var weightInterval = DateTime.Now - weightStart;
                 Logger.LogDebug(nameof(Scan), $"[{barcode}] 称重完成： {cameraPacketInfo.Weight}, 耗时： {weightInterval.TotalMilliseconds:F0}ms");
-                Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                     new SortInfo {Msg = "重量就绪！耗时： " + weightInterval.TotalMilliseconds.ToString("F0") + "ms"});
             }
 
@@ -425,7 +425,7 @@ namespace TorviTro.Scan.Service.Scan
                 {
                     var apiVolumeErr = apiVolumeCheck == 1 ? "体积过小" : "体积超长";
                     Logger.LogDebug(nameof(Scan), $"[{barcode}] {apiVolumeErr}： {cameraPacketInfo.Volume}");
-                    Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                    Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                         new SortInfo {Msg = apiVolumeErr + ":" + cameraPacketInfo.Volume});
                     TipUtil.CreateTip(apiVolumeErr, 2);
 
@@ -446,7 +446,7 @@ namespace TorviTro.Scan.Service.Scan
                 }
 
                 Logger.LogDebug(nameof(Scan), $"[{barcode}] 体积就绪： {cameraPacketInfo.Volume}");
-                Broadcast.PushBroadcast("UpdateMsgInfoEvent",
+                Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent,
                     new SortInfo {Msg = "体积就绪! "});
             }
 
@@ -457,8 +457,8 @@ namespace TorviTro.Scan.Service.Scan
             cameraPacketInfo.Barcode = barcode;
             ScanUtil.SendMessage(cameraPacketInfo, bcSource, 1000);
 
-            Broadcast.PushBroadcast("UpdateRecordEvent", 1);
-            Broadcast.PushBroadcast("UpdateMsgInfoEvent", ScanUtil.CreateSortInfo(cameraPacketInfo));
+            Broadcast.PushBroadcast(BroadcastTool.UpdateRecordEvent, 1);
+            Broadcast.PushBroadcast(BroadcastTool.UpdateMsgInfoEvent, ScanUtil.CreateSortInfo(cameraPacketInfo));
             Logger.LogInfo(nameof(Scan), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") +
                                            "发送条码  " + barcode + " 重量：" + cameraPacketInfo.Weight + " 体积：" + cameraPacketInfo.Volume);
         }

@@ -105,7 +105,7 @@ namespace TorviTro.Scan.Service.Scan
                         }
                         packetInfo.Desc = slot + des;
                         ScanWorkingParam.ScannedInfos.Add(packetInfo);
-                        Broadcast.PushBroadcast("UpdateRecordEvent", 1);
+                        Broadcast.PushBroadcast(BroadcastTool.UpdateRecordEvent, 1);
 
                         break;
                     }
